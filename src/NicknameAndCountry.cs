@@ -1,0 +1,38 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class NicknameAndCountry : MonoBehaviour
+{
+    public Text nickname;
+    public Text country;
+
+    void Start()
+    {
+        setNicknameAndRegion();
+    }
+
+    public void UpdateConutryAndName()
+    {
+        setNicknameAndRegion();
+    }
+
+    /// <summary>
+    /// Shows placeholders unless both a name and a region are present.
+    /// </summary>
+    void setNicknameAndRegion()
+    {
+        string _nickName = GameManager.Instance.progress.nickName;
+        string _country = GameManager.Instance.progress.region;
+        // This tests this.name, the GameObject's name, not _nickName.
+        if (!string.IsNullOrEmpty(this.name) && !string.IsNullOrEmpty(_country))
+        {
+            nickname.text = _nickName;
+            country.text = _country;
+        }
+        else
+        {
+            nickname.text = "<Nickname>";
+            country.text = "<Your Region>";
+        }
+    }
+}

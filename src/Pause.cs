@@ -1,0 +1,23 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class Pause : MonoBehaviour
+{
+    Button btn;
+    public LineCreator lc;
+    void Start()
+    {
+        btn = GetComponent<Button>();
+        btn.onClick.AddListener(PauseGame);
+    }
+
+    void PauseGame()
+    {
+        // Pausing is ignored after death, and the stroke in progress is dropped.
+        if (!GameManager.Instance.game.isPlayerDead)
+        {
+            GameManager.Instance.pauseGame();
+            lc.activeLine = null;
+        }
+    }
+}
