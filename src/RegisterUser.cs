@@ -62,7 +62,7 @@ public class RegisterUser : MonoBehaviour
                     long score = GameManager.Instance.progress.highScore;
                     UserAndScore userScore = new UserAndScore(newNick, newRegion, score);
                     GameManager.Instance.CreateNewUser(userScore, (NetworkResponse response) => {
-                        if (response == NetworkResponse.SUCCESS)
+                        if (response == NetworkResponse.Success)
                         {
                             // The nickname and region are stored locally only after the server
                             // accepts them.
