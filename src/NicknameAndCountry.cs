@@ -23,8 +23,7 @@ public class NicknameAndCountry : MonoBehaviour
     {
         string _nickName = GameManager.Instance.progress.nickName;
         string _country = GameManager.Instance.progress.region;
-        // This tests this.name, the GameObject's name, not _nickName.
-        if (!string.IsNullOrEmpty(this.name) && !string.IsNullOrEmpty(_country))
+        if (!string.IsNullOrEmpty(_nickName) && !string.IsNullOrEmpty(_country))
         {
             nickname.text = _nickName;
             country.text = _country;
