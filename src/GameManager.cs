@@ -435,7 +435,7 @@ public class GameManager : MonoBehaviour
                 string country = entry["country"] as string;
                 // Entries whose score is missing or not a long are skipped, and an empty result is
                 // reported as null, not as an empty list.
-                long? score = entry["score"] as long?;
+                long? score = entry.GetValueOrDefault("score") as long?;
 
                 if (score.HasValue) {
                   UserAndScore cell = new UserAndScore(nickname, country, score.Value);
@@ -491,7 +491,7 @@ public class GameManager : MonoBehaviour
 
                 string nickname = entry["nickname"] as string;
                 string country = entry["country"] as string;
-                long? score = entry["score"] as long?;
+                long? score = entry.GetValueOrDefault("score") as long?;
 
                 if (score.HasValue) {
                   UserAndScore cell = new UserAndScore(nickname, country, score.Value);
