@@ -25,6 +25,8 @@ public static class GameScene
         Line line = linePrefab.GetComponent<Line>();
         line.lineRenderer = linePrefab.GetComponent<LineRenderer>();
         line.edgeCol = linePrefab.GetComponent<EdgeCollider2D>();
+        // Lines have width: a pointer within 0.05 of one, its own stroke's end included, is on it.
+        line.edgeCol.edgeRadius = 0.05f;
 
         // An obstacle at a random x within the screen; its trigger spans the shaft so that the
         // falling player passes through it.

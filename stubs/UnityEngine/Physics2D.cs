@@ -51,10 +51,13 @@ namespace UnityEngine
         internal override bool Contains(Vector2 point) { return Box(transform.position).Contains(point); }
     }
 
-    /// <summary>Segments between its points; a point closer than Reach to one is on the edge.</summary>
+    /// <summary>
+    /// Segments between its points, each widened by edgeRadius: a point closer than that to one is
+    /// on the edge. With no radius an edge has no area, and no point is on it.
+    /// </summary>
     public class EdgeCollider2D : Collider2D
     {
-        const float Reach = 0.05f;
+        public float edgeRadius;
         public Vector2[] points = new Vector2[0];
 
         internal override bool Contains(Vector2 point)
@@ -66,7 +69,7 @@ namespace UnityEngine
                 float lengthSquared = ab.x * ab.x + ab.y * ab.y;
                 float t = lengthSquared == 0 ? 0 : ((point.x - a.x) * ab.x + (point.y - a.y) * ab.y) / lengthSquared;
                 t = t < 0 ? 0 : t > 1 ? 1 : t;
-                if (Vector2.Distance(point, a + ab * t) < Reach) return true;
+                if (Vector2.Distance(point, a + ab * t) < edgeRadius) return true;
             }
             return false;
         }
