@@ -182,13 +182,19 @@ public class JobTests : GameTest
         Do("click LeaderboardButton");
         Assert.True(Shown("RegisterPanel"));
         Assert.False(Shown("LeaderboardPanel"));
-        Do("type NicknameInput Alice", "choose RegionDropdown Sweden", "click RegisterButton", "wait 0.5");
-
-        Folder("second device");
-        Start();
         Do("click LeaderboardButton");
-        Assert.True(Shown("LeaderboardPanel"));
-        Assert.Equal("Alice", Game.progress.nickName);
+        Assert.False(Shown("RegisterPanel") || Shown("LeaderboardPanel"));
+        Do("click LeaderboardButton", "type NicknameInput Alice", "choose RegionDropdown Sweden", "click RegisterButton", "wait 0.5");
+
+        // Signed in at start from the kept session, then with a login on another device.
+        foreach (string device in new[] { "device", "second device" })
+        {
+            Folder(device);
+            Start();
+            Do("click LeaderboardButton");
+            Assert.True(Shown("LeaderboardPanel") && !Shown("RegisterPanel"));
+            Assert.Equal("Alice", Game.progress.nickName);
+        }
         Assert.Equal(1, Time.timeScale);
     }
 
