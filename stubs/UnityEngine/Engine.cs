@@ -258,7 +258,6 @@ namespace UnityEngine
         internal static double now;
         public static float deltaTime { get; internal set; }
         public static float timeScale { get; set; } = 1;
-        public static float time { get { return (float)now; } }
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
@@ -275,7 +274,6 @@ namespace UnityEngine
         static bool heldLastFrame, down, up;
 
         public static Vector3 mousePosition { get; internal set; }
-        public static bool GetMouseButton(int button) { return button == 0 && held; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
 

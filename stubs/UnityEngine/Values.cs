@@ -45,8 +45,6 @@ namespace UnityEngine
             t = Math.Clamp(t, 0, 1);
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
         }
-
-        public override string ToString() { return string.Format("({0:F2}, {1:F2}, {2:F2})", x, y, z); }
     }
 
     public struct Quaternion
@@ -88,8 +86,6 @@ namespace UnityEngine
         public float r, g, b, a;
 
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-
-        public override string ToString() { return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
     }
 
     public static class Mathf
