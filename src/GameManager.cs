@@ -9,6 +9,7 @@ using Firebase;
 using Firebase.Unity.Editor;
 using Firebase.Auth;
 using Firebase.Database;
+using Firebase.Extensions;
 
 /// <summary>
 /// Singleton holding local progress, the current game, leaderboard state, and the Facebook and
@@ -163,7 +164,7 @@ public class GameManager : MonoBehaviour
         // The continuation runs after the dependency check, and reference is only set when it
         // reports Available. After a failed check, database calls that use reference have nothing
         // to call on.
-        FirebaseApp.CheckAndFixDependenciesAsync().ContinueWith(task => {
+        FirebaseApp.CheckAndFixDependenciesAsync().ContinueWithOnMainThread(task => {
             var dependencyStatus = task.Result;
             if (dependencyStatus == DependencyStatus.Available) {
                 // Create and hold a reference to your FirebaseApp,
@@ -200,7 +201,7 @@ public class GameManager : MonoBehaviour
       FirebaseAuth auth = FirebaseAuth.DefaultInstance;
       Credential credential = FacebookAuthProvider.GetCredential(accessToken.TokenString);
       loadingIndicator.SetActive(true);
-        auth.SignInWithCredentialAsync(credential).ContinueWith(task => {
+        auth.SignInWithCredentialAsync(credential).ContinueWithOnMainThread(task => {
           loadingIndicator.SetActive(false);
           if (task.IsCanceled) {
             callback(null);
@@ -218,7 +219,7 @@ public class GameManager : MonoBehaviour
           loadingIndicator.SetActive(true);
           // The user's own leaderboard node is read to decide whether they are registered. On a
           // fault no callback is made, so callers wait with no answer.
-          reference.Child("leaderboard").Child(currentUser.UserId).GetValueAsync().ContinueWith(t => {
+          reference.Child("leaderboard").Child(currentUser.UserId).GetValueAsync().ContinueWithOnMainThread(t => {
             loadingIndicator.SetActive(false);
             if (t.IsFaulted) {
               ShowError();
@@ -333,7 +334,7 @@ public class GameManager : MonoBehaviour
         // is never called, and only the login path hides the indicator.
         FacebookLoginAndAuthenticate(success => {
           if (success.HasValue) {
-            reference.Child("leaderboard").Child(currentUser.UserId).SetRawJsonValueAsync(json).ContinueWith(result => {
+            reference.Child("leaderboard").Child(currentUser.UserId).SetRawJsonValueAsync(json).ContinueWithOnMainThread(result => {
                 loadingIndicator.SetActive(false);
                 if (result.IsFaulted) {
                   ShowError();
@@ -356,7 +357,7 @@ public class GameManager : MonoBehaviour
       }
 
       loadingIndicator.SetActive(true);
-      reference.Child("leaderboard").Child(currentUser.UserId).SetRawJsonValueAsync(json).ContinueWith(result => {
+      reference.Child("leaderboard").Child(currentUser.UserId).SetRawJsonValueAsync(json).ContinueWithOnMainThread(result => {
           loadingIndicator.SetActive(false);
           if (result.IsFaulted) {
             ShowError();
@@ -386,7 +387,7 @@ public class GameManager : MonoBehaviour
       }
 
       loadingIndicator.SetActive(true);
-      reference.Child("leaderboard").Child(currentUser.UserId).SetRawJsonValueAsync(json).ContinueWith(result => {
+      reference.Child("leaderboard").Child(currentUser.UserId).SetRawJsonValueAsync(json).ContinueWithOnMainThread(result => {
           loadingIndicator.SetActive(false);
           if (result.IsFaulted) {
           } else if (result.IsCanceled) {
@@ -411,7 +412,7 @@ public class GameManager : MonoBehaviour
         .OrderByChild("score")
         .LimitToLast(50)
         .GetValueAsync()
-        .ContinueWith(result => {
+        .ContinueWithOnMainThread(result => {
           loadingIndicator.SetActive(false);
           if (result.IsFaulted) {
             ShowError();
@@ -469,7 +470,7 @@ public class GameManager : MonoBehaviour
         .Child("leaderboard")
         .OrderByChild("country").EqualTo(regionFilter)
         .GetValueAsync()
-        .ContinueWith(result => {
+        .ContinueWithOnMainThread(result => {
           loadingIndicator.SetActive(false);
           if (result.IsFaulted) {
             ShowError();
@@ -529,7 +530,7 @@ public class GameManager : MonoBehaviour
         .EqualTo(nickToCheck)
         .LimitToFirst(1)
         .GetValueAsync()
-        .ContinueWith(result => {
+        .ContinueWithOnMainThread(result => {
           loadingIndicator.SetActive(false);
           if (result.IsFaulted) {
             ShowError();

@@ -1,5 +1,6 @@
-// Stand-in for Firebase's Unity SDK core (Firebase, Firebase.Unity.Editor): the app, its options
-// (DatabaseUrl from the FIREBASE_DATABASE_URL setting) and the editor settings GameManager sets.
+// Stand-in for Firebase's Unity SDK core (Firebase, Firebase.Unity.Editor, Firebase.Extensions):
+// the app, its options (DatabaseUrl from the FIREBASE_DATABASE_URL setting), the editor settings
+// GameManager sets, and task continuations on the main thread.
 using System;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -48,5 +49,25 @@ namespace Firebase.Unity.Editor
         public static void SetEditorP12FileName(FirebaseApp app, string fileName) { app.p12FileName = fileName; }
         public static void SetEditorServiceAccountEmail(FirebaseApp app, string email) { app.serviceAccountEmail = email; }
         public static void SetEditorP12Password(FirebaseApp app, string password) { app.p12Password = password; }
+    }
+}
+
+namespace Firebase.Extensions
+{
+    /// <summary>
+    /// Runs a continuation on the main thread: it is posted there once the task is done. The task
+    /// returned is done once the continuation is posted.
+    /// </summary>
+    public static class TaskExtension
+    {
+        public static Task ContinueWithOnMainThread(this Task task, Action<Task> continuation)
+        {
+            return task.ContinueWith(done => Engine.Post(() => continuation(done)), TaskContinuationOptions.ExecuteSynchronously);
+        }
+
+        public static Task ContinueWithOnMainThread<T>(this Task<T> task, Action<Task<T>> continuation)
+        {
+            return task.ContinueWith(done => Engine.Post(() => continuation(done)), TaskContinuationOptions.ExecuteSynchronously);
+        }
     }
 }

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading.Tasks;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -14,33 +14,63 @@ namespace UnityEngine
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Object> pendingDestroy = new List<Object>();
         internal static bool loading;
-        static int frameCount;
-        static readonly PlayScheduler scheduler = new PlayScheduler();
+        static int frameCount, running;
+        static Thread mainThread;
+        static readonly Queue<Action> posted = new Queue<Action>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
         /// <summary>Raised when the scene is unloaded, so that stand-ins forget the last start.</summary>
         public static event Action Unloaded;
 
         /// <summary>
-        /// Runs the action on the one play scheduler, then every continuation that it queued, so
-        /// task continuations never run beside a frame and inherit the scheduler.
+        /// Runs the action on this thread, the main one, then what was posted to the main thread, as
+        /// Unity runs posted work between frames. Code on other threads may not touch the scene.
         /// </summary>
         public static void Run(Action action)
         {
-            if (TaskScheduler.Current == scheduler)
+            if (running > 0)
             {
                 action();
                 return;
             }
-            var task = new Task(action);
-            task.Start(scheduler);
-            scheduler.Drain(task);
-            task.GetAwaiter().GetResult();
+            running++;
+            try
+            {
+                action();
+                while (true)
+                {
+                    Action next;
+                    lock (posted)
+                    {
+                        if (posted.Count == 0) return;
+                        next = posted.Dequeue();
+                    }
+                    try { next(); }
+                    catch (Exception e) { Debug.LogException(e); }
+                }
+            }
+            finally { running--; }
+        }
+
+        /// <summary>Queues work for the main thread, from any thread.</summary>
+        internal static void Post(Action action)
+        {
+            lock (posted) posted.Enqueue(action);
+        }
+
+        /// <summary>As in Unity, a scene call from another thread than the main one throws.</summary>
+        internal static void MainThreadOnly(string member)
+        {
+            if (mainThread != null && Thread.CurrentThread != mainThread)
+            {
+                throw new InvalidOperationException(member + " can only be called from the main thread.");
+            }
         }
 
         /// <summary>Unloads the scene, builds a new one and wakes its scripts (Awake).</summary>
         public static void Load(Action build)
         {
+            mainThread = Thread.CurrentThread;
             Unload();
             Run(() =>
             {
@@ -224,32 +254,6 @@ namespace UnityEngine
             }
             o.destroyed = true;
             objects.Remove(o);
-        }
-
-        /// <summary>A queue that only Run drains, on the thread that calls it.</summary>
-        sealed class PlayScheduler : TaskScheduler
-        {
-            readonly Queue<Task> queue = new Queue<Task>();
-
-            protected override void QueueTask(Task task) { lock (queue) queue.Enqueue(task); }
-            protected override bool TryExecuteTaskInline(Task task, bool taskWasPreviouslyQueued) { return false; }
-            protected override IEnumerable<Task> GetScheduledTasks() { lock (queue) return queue.ToArray(); }
-            public override int MaximumConcurrencyLevel { get { return 1; } }
-
-            internal void Drain(Task command)
-            {
-                while (true)
-                {
-                    Task task;
-                    lock (queue)
-                    {
-                        if (queue.Count == 0) return;
-                        task = queue.Dequeue();
-                    }
-                    TryExecuteTask(task);
-                    if (task != command && task.IsFaulted) Debug.LogException(task.Exception.InnerException);
-                }
-            }
         }
     }
 

@@ -102,6 +102,7 @@ namespace UnityEngine
 
         public void SetActive(bool value)
         {
+            Engine.MainThreadOnly("SetActive");
             bool was = activeInHierarchy;
             activeSelfField = value;
             if (was && !activeInHierarchy)
@@ -124,7 +125,11 @@ namespace UnityEngine
             return component;
         }
 
-        public T GetComponent<T>() { return components.OfType<T>().FirstOrDefault(); }
+        public T GetComponent<T>()
+        {
+            Engine.MainThreadOnly("GetComponent");
+            return components.OfType<T>().FirstOrDefault();
+        }
 
         public T[] GetComponentsInChildren<T>()
         {
@@ -225,6 +230,7 @@ namespace UnityEngine
         /// <summary>Runs the routine up to its first yield, then on from frame to frame.</summary>
         public Coroutine StartCoroutine(IEnumerator routine)
         {
+            Engine.MainThreadOnly("StartCoroutine");
             var coroutine = new Coroutine { routine = routine };
             coroutines.Add(coroutine);
             Engine.Step(this, coroutine);
