@@ -67,11 +67,11 @@ public class GameManager : MonoBehaviour
 
     private void Awake()
     {
-        // A second copy destroys its GameObject, but the rest of Awake still runs this frame and
-        // sets Instance to the copy being destroyed.
+        // A second copy destroys its GameObject and stops here, so Instance keeps the first.
         if (Instance != null && Instance != this)
         {
             Destroy(this.gameObject);
+            return;
         }
 
         isAuthenticated = false;

@@ -172,6 +172,10 @@ public class JobTests : GameTest
         Start();
         Assert.Equal(best, Game.progress.highScore);
         Assert.Equal(1, Game.progress.numDeaths);
+        GameManager first = Game;
+        Engine.Run(() => new GameObject("GameManager", typeof(GameManager)));
+        Do("wait 0.02");
+        Assert.Same(first, Game);
     }
 
     [Fact]
