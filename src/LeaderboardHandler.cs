@@ -21,8 +21,8 @@ public class LeaderboardHandler
 
     public void fetchLeaderboard(System.Action<bool> callback)
     {
-        // The callback fires once per fetch, true after the global list and false after the
-        // regional one, in whichever order they return.
+        // The callback fires once per fetch, true after a global list, false after no global list
+        // and after the regional one, in whichever order they return.
         GameManager.Instance.FetchGlobalHighScore((List<UserAndScore> gList) =>
         {
             // A null list keeps the previous contents instead of clearing them.
@@ -31,7 +31,7 @@ public class LeaderboardHandler
                 populateGlobal(gList);
                 currentActiveLeaderboard = globalList;
             }
-            callback(true);
+            callback(gList != null);
         });
         GameManager.Instance.FetchLocalHighScore((List<UserAndScore> lList) =>
         {
