@@ -217,12 +217,13 @@ public class GameManager : MonoBehaviour
           currentUser = task.Result;
           isAuthenticated = true;
           loadingIndicator.SetActive(true);
-          // The user's own leaderboard node is read to decide whether they are registered. On a
-          // fault no callback is made, so callers wait with no answer.
+          // The user's own leaderboard node is read to decide whether they are registered. A failed
+          // or cancelled read gives null.
           reference.Child("leaderboard").Child(currentUser.UserId).GetValueAsync().ContinueWithOnMainThread(t => {
             loadingIndicator.SetActive(false);
-            if (t.IsFaulted) {
+            if (t.IsFaulted || t.IsCanceled) {
               ShowError();
+              callback(null);
               return;
             }
             if (t.IsCompleted) {
