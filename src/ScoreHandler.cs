@@ -54,7 +54,7 @@ public class ScoreHandler : MonoBehaviour
     {
         if (timer < 2)
         {
-            timer += Time.deltaTime;
+            timer = Mathf.Min(timer + Time.deltaTime, 2);
             scoreNum.text = Mathf.RoundToInt(GameManager.Instance.game.score * (timer/2)).ToString();
             highScoreNum.text = Mathf.RoundToInt(GameManager.Instance.progress.highScore * (timer/2)).ToString();
         } else
