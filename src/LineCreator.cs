@@ -54,13 +54,14 @@ public class LineCreator : MonoBehaviour
     }
 
     /// <summary>
-    /// Losing focus or pausing drops the stroke in progress so it does not resume with a jump to a
-    /// new position.
+    /// Losing focus or pausing ends the stroke in progress, starting its lifetime, so it does not
+    /// resume with a jump to a new position.
     /// </summary>
     void OnApplicationFocus(bool hasFocus)
     {
         if (!hasFocus)
         {
+            if (activeLine != null) activeLine.SetIsLineDone(true);
             activeLine = null;
         }
     }
@@ -69,6 +70,7 @@ public class LineCreator : MonoBehaviour
     {
         if (isPaused)
         {
+            if (activeLine != null) activeLine.SetIsLineDone(true);
             activeLine = null;
         }
     }

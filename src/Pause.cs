@@ -13,10 +13,11 @@ public class Pause : MonoBehaviour
 
     void PauseGame()
     {
-        // Pausing is ignored after death, and the stroke in progress is dropped.
+        // Pausing is ignored after death, and the stroke in progress is ended.
         if (!GameManager.Instance.game.isPlayerDead)
         {
             GameManager.Instance.pauseGame();
+            if (lc.activeLine != null) lc.activeLine.SetIsLineDone(true);
             lc.activeLine = null;
         }
     }
