@@ -377,13 +377,13 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// When no one is signed in, the update is dropped without retry, and write results are
-    /// ignored.
+    /// When no one is signed in or the player is not registered, the update is dropped without
+    /// retry (registering sends the best), and write results are ignored.
     /// </summary>
     public void UpdateHighScore(UserAndScore highscore){
       string json = JsonUtility.ToJson(highscore);
 
-      if (!isAuthenticated) {
+      if (!isAuthenticated || string.IsNullOrEmpty(progress.userId)) {
         return;
       }
 

@@ -12,6 +12,10 @@ public class RuleTests : GameTest
     {
         Account("alice");
         Start();
+        Do("click LeaderboardButton", "click LeaderboardButton", "press 540 700", "release", "wait 2", "click PauseButton", "click QuitButton");
+        Assert.True(Game.progress.highScore > 0);
+        Assert.False(File.Exists(Database)); // signed in but not registered: nothing is sent
+        Do("wait 1", "click RestartButton");
         Register("Alice", "Sweden");
         Do("press 540 700", "release", "wait 3", "click PauseButton", "click QuitButton");
         long best = Game.game.score;
