@@ -89,7 +89,7 @@ public class LineCreator : MonoBehaviour
                 // The player stays frozen until the first touch.
                 rb.bodyType = RigidbodyType2D.Dynamic;
             }
-            GameObject lineObj = Instantiate(linePrefab) as GameObject;
+            GameObject lineObj = Instantiate(linePrefab);
             activeLine = lineObj.GetComponent<Line>();
         }
 
@@ -136,7 +136,7 @@ public class LineCreator : MonoBehaviour
                 GameManager.Instance.game.hasPlayerStarted = true;
                 rb.bodyType = RigidbodyType2D.Dynamic;
             }
-            GameObject lineObj = Instantiate(linePrefab) as GameObject;
+            GameObject lineObj = Instantiate(linePrefab);
             activeLine = lineObj.GetComponent<Line>();
         }
 

@@ -90,7 +90,7 @@ public class ObstacleCreator : MonoBehaviour
             // so every x comes out as 0.
             Vector3 screenPos = new Vector3(Random.Range(-screenBounds.x, screenBounds.x), this.transform.position.y, this.transform.position.z);
             obstacleStartY = screenPos.y;
-            GameObject obstacle = Instantiate(obstaclePrefab, screenPos, Quaternion.identity) as GameObject;
+            GameObject obstacle = Instantiate(obstaclePrefab, screenPos, Quaternion.identity);
             obstacle.SetActive(false);
             obstaclePool.Add(obstacle);
         }
