@@ -115,8 +115,7 @@ public class ColliderScript : MonoBehaviour
     {
         string minutes = Mathf.Floor(timer / 60).ToString("00");
         string seconds = Mathf.Floor(timer % 60).ToString("00");
-        string counter = minutes + ":" + seconds;
-        return counter;
+        return minutes + ":" + seconds;
     }
 
 }

@@ -29,7 +29,6 @@ public class ObstacleCreator : MonoBehaviour
         foreach (GameObject obstacle in obstaclePool)
         {
             float obstaclePos = obstacle.transform.position.y;
-            float distanceFromCenterToTop = cam.orthographicSize;
             float camPosY = cam.transform.position.y;
 
             // Obstacles more than 5 units above the camera are returned to the pool.
