@@ -241,7 +241,7 @@ public class GameManager : MonoBehaviour
                 progress.highScore = highscore.score;
 
                 SaveProgress();
-                nAC.UpdateConutryAndName();
+                nAC.UpdateCountryAndName();
                 callback(true); // User Is Registered
               } else {
                 callback(false); // User is authenticated but not registered

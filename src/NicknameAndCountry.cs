@@ -11,7 +11,7 @@ public class NicknameAndCountry : MonoBehaviour
         setNicknameAndRegion();
     }
 
-    public void UpdateConutryAndName()
+    public void UpdateCountryAndName()
     {
         setNicknameAndRegion();
     }

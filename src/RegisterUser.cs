@@ -69,7 +69,7 @@ public class RegisterUser : MonoBehaviour
                             GameManager.Instance.progress.nickName = newNick;
                             GameManager.Instance.progress.region = newRegion;
                             GameManager.Instance.SaveProgress();
-                            nAC.UpdateConutryAndName();
+                            nAC.UpdateCountryAndName();
                             bool open = registerAnimator.GetBool("open");
                             registerAnimator.SetBool("open", !open);
                             // The callback runs for each list returned, so the list is redrawn
